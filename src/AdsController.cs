@@ -147,7 +147,7 @@ public class AdsController : MonoBehaviour
 
 	private void OnLevelWasLoaded2(int level)
 	{
-		Logger.Instance().Log("Level was loaded " + adsSettings.ShouldShowTopBanner(level) + " " + adsSettings.ShouldShowInterstitial(level));
+		GMALogger.Log("Level was loaded " + adsSettings.ShouldShowTopBanner(level) + " " + adsSettings.ShouldShowInterstitial(level));
 		if (adsSettings.ShouldShowTopBanner(level))
 		{
 			ShowTopBanner();
