@@ -45,6 +45,7 @@ public class AdsSettings : MonoBehaviour
 	private void Awake()
 	{
 		ready = false;
+		RestorePrefs();
 		LoadRemoteSettings();
     }
 
@@ -287,9 +288,9 @@ public class AdsSettings : MonoBehaviour
 		{
 			data = File.ReadAllText(path);
 		}
-		// Applies an empty string, which ParseMeta treats as no entries. The per-level lists keep
-		// their current values and ready still becomes true.
-		ApplySettings(string.Empty);
+		// Applies the cached file; with none, the empty string gives no entries, the per-level lists
+		// keep their current values and ready still becomes true.
+		ApplySettings(data);
 	}
 
     private void LoadRemoteSettings()
