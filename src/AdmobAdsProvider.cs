@@ -81,6 +81,11 @@ public class AdmobAdsProvider : AdsProvider
 
 	public override void HideBanner()
 	{
+		shouldShowBanner = false;
+		if (bannerView != null)
+		{
+			bannerView.Hide();
+		}
 	}
 
 	private AdRequest CreateAdRequest()
@@ -90,10 +95,29 @@ public class AdmobAdsProvider : AdsProvider
 
 	private void RequestBanner()
 	{
+		bannerView = new BannerView(bannerId, smartBanner ? AdSize.SmartBanner : AdSize.Banner, bannerAtTop ? AdPosition.Top : AdPosition.Bottom);
+		bannerView.OnAdLoaded += HandleAdLoaded;
+		bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
+		bannerView.OnAdOpening += HandleAdOpened;
+		bannerView.OnAdClosed += HandleAdClosed;
+		bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
+		bannerView.LoadAd(CreateAdRequest());
     }
 
 	private void RequestInterstitial()
 	{
+		requestInterstitial = false;
+		if (interstitial != null)
+		{
+			interstitial.Destroy();
+		}
+		interstitial = new InterstitialAd(interstitialId);
+		interstitial.OnAdLoaded += HandleInterstitialLoaded;
+		interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
+		interstitial.OnAdOpening += HandleInterstitialOpened;
+		interstitial.OnAdClosed += HandleInterstitialClosed;
+		interstitial.OnAdLeavingApplication += HandleInterstitialLeftApplication;
+		interstitial.LoadAd(CreateAdRequest());
 	}
 
 	private void RequestNativeExpressAdView()
@@ -102,6 +126,20 @@ public class AdmobAdsProvider : AdsProvider
 
 	private void RequestRewardBasedVideo()
 	{
+		requestRewardedVideo = false;
+		// The rewarded video object is shared, so its handlers are added once.
+		if (rewardBasedVideo == null)
+		{
+			rewardBasedVideo = RewardBasedVideoAd.Instance;
+			rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
+			rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+			rewardBasedVideo.OnAdOpening += HandleRewardBasedVideoOpened;
+			rewardBasedVideo.OnAdStarted += HandleRewardBasedVideoStarted;
+			rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+			rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
+			rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
+		}
+		rewardBasedVideo.LoadAd(CreateAdRequest(), rewardedVideoId);
 	}
 
 	public override void ShowAd(AdType type,
@@ -157,6 +195,11 @@ public class AdmobAdsProvider : AdsProvider
 
 	public override void HideAd(AdType type)
 	{
+		// Full-screen ads can't be hidden by the app.
+		if (type == AdType.banner)
+		{
+			HideBanner();
+		}
 	}
 
 	public override bool IsAdReady(AdType type)
@@ -211,6 +254,24 @@ public class AdmobAdsProvider : AdsProvider
 
 	private void OnDestroy()
 	{
+		if (bannerView != null)
+		{
+			bannerView.Destroy();
+		}
+		if (interstitial != null)
+		{
+			interstitial.Destroy();
+		}
+		if (rewardBasedVideo != null)
+		{
+			rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+			rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+			rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+			rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+			rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+			rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+			rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+		}
 	}
 
 	/// <summary>
