@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Singleton facade over the ad providers. It survives scene loads and drives each provider's
@@ -51,6 +52,7 @@ public class AdsController : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(instance.gameObject);
+        SceneManager.sceneLoaded += (scene, mode) => OnLevelWasLoaded2(scene.buildIndex);
     }
 
     private void Start()
@@ -122,11 +124,43 @@ public class AdsController : MonoBehaviour
 	public void ShowAd(AdsProvider.AdType type,
 	Action<bool> onFinish = null)
 	{
+		// With no-ads bought, only the rewarded video that the player asks for goes on.
+		if (noads && type != AdsProvider.AdType.unskipablevideo)
+		{
+			return;
+		}
+		// Full-screen requests are counted; each provider's onOdd, onEven and chance pick which it
+		// serves. A banner goes to the first provider whose banner is ready.
+		if (type != AdsProvider.AdType.banner)
+		{
+			count++;
+		}
+		for (int i = 0; i < providers.Count; i++)
+		{
+			AdsProvider provider = providers[i];
+			if (provider.enabled && provider.IsAdReady(type) && (type == AdsProvider.AdType.banner
+				|| ((count % 2 == 1 ? provider.onOdd : provider.onEven) && UnityEngine.Random.Range(0f, 1f) < provider.chance)))
+			{
+				provider.ShowAd(type, onFinish);
+				return;
+			}
+		}
 	}
 
 	public bool IsAdReady(AdsProvider.AdType type)
 	{
-		return true;
+		if (!ready)
+		{
+			return false;
+		}
+		for (int i = 0; i < providers.Count; i++)
+		{
+			if (providers[i].enabled && providers[i].IsAdReady(type))
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public bool IsBannerShowing()
@@ -143,6 +177,11 @@ public class AdsController : MonoBehaviour
 
 	public void HideBanner()
 	{
+		shouldShowBanner = false;
+		for (int i = 0; i < providers.Count; i++)
+		{
+			providers[i].HideBanner();
+		}
 	}
 
 	private void OnLevelWasLoaded2(int level)
