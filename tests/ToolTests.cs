@@ -27,4 +27,28 @@ public class ToolTests : GameTest
 		GMALogger.Clear();
 		Assert.Equal(string.Empty, logger.console.text);
 	}
+
+	[Fact]
+	public void TestScreenEnablesTheChosenProviderAndShowsReadiness()
+	{
+		served = Settings;
+		AdsController controller = StartController("Admob", "Other");
+		GameObject screen = new GameObject("Screen");
+		screen.SetActive(false);
+		ControlScript control = screen.AddComponent<ControlScript>();
+		control.adsProvider = screen.AddComponent<Dropdown>();
+		control.adType = screen.AddComponent<Dropdown>();
+		control.lblReady = screen.AddComponent<Text>();
+		screen.SetActive(true);
+		Ready(controller);
+		Assert.True(controller.providers[0].enabled && controller.providers[1].enabled);
+		Assert.Equal("Ready", control.lblReady.text);
+		control.adsProvider.value = 1;
+		control.AdsProviderSelected();
+		Assert.False(controller.providers[0].enabled);
+		Assert.True(controller.providers[1].enabled);
+		control.adType.value = (int)AdsProvider.AdType.skipablevideo;
+		control.AdTypeSelected();
+		Assert.Equal("Not ready", control.lblReady.text);
+	}
 }
