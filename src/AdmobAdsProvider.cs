@@ -215,7 +215,7 @@ public class AdmobAdsProvider : AdsProvider
 		}
 		if (type == AdType.interstitial)
 		{
-			return interstitial.IsLoaded();
+			return interstitial != null && interstitial.IsLoaded();
 		}
 		if (type == AdType.skipablevideo)
 		{
@@ -223,7 +223,7 @@ public class AdmobAdsProvider : AdsProvider
 		}
 		if (type == AdType.unskipablevideo)
 		{
-			return rewardBasedVideo.IsLoaded();
+			return rewardBasedVideo != null && rewardBasedVideo.IsLoaded();
 		}
 		return false;
 	}

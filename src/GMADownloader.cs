@@ -186,9 +186,9 @@ public class GMADownloader : MonoBehaviour
 		}
 		// The URL is released only after the callbacks run, so a callback that downloads the same
 		// URL again gets null.
-		if (downloadingFiles.Contains(url))
+		if (downloadingFiles.Contains(prms.url))
 		{
-			downloadingFiles.Remove(url);
+			downloadingFiles.Remove(prms.url);
 		}
 		try
 		{

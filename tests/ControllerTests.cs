@@ -13,6 +13,7 @@ public class ControllerTests : GameTest
 		served = Settings;
 		AdsController controller = StartController("Admob");
 		Assert.False(controller.IsAdReady(interstitial));
+		controller.ShowAd(interstitial);
 		Ready(controller);
 		Assert.True(controller.IsAdReady(interstitial));
 		Assert.Equal("ca-app-pub-1/2", Admob(controller).interstitialId);

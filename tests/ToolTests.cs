@@ -7,11 +7,15 @@ public class ToolTests : GameTest
 	[Fact]
 	public void FailingDownloadIsTriedFourTimesThenReportsTheError()
 	{
-		object failed = null;
-		GMADownloader.Instance().Download(url + "missing.xml", result => Assert.Fail("finished"), result => failed = result);
+		object failed = null, finished = null;
+		string missing = url + "missing.xml\n";
+		GMADownloader.Instance().Download(missing, result => Assert.Fail("finished"), result => failed = result);
 		Assert.True(RunUntil(() => failed != null));
 		Assert.Equal(4, requests);
 		Assert.StartsWith("404", ((WWW)failed).error);
+		served = Settings;
+		GMADownloader.Instance().Download(missing, result => finished = result);
+		Assert.True(RunUntil(() => finished != null));
 	}
 
 	[Fact]
