@@ -130,8 +130,8 @@ public class AdsSettings : MonoBehaviour
 			return defaultVal;
 		}
 		string value = settings[key];
-		Type typeFromHandle = typeof(T);
-		if (typeFromHandle == typeof(bool))
+		Type type = typeof(T);
+		if (type == typeof(bool))
 		{
 			int result = 1;
 			if (int.TryParse(value,
@@ -141,27 +141,27 @@ public class AdsSettings : MonoBehaviour
 			}
 			return defaultVal;
 		}
-		if (typeFromHandle == typeof(int))
+		if (type == typeof(int))
 		{
-			int result2 = (int)(object)defaultVal;
+			int result = (int)(object)defaultVal;
 			if (int.TryParse(value,
-			out result2))
+			out result))
 			{
-				return (T)(object)result2;
+				return (T)(object)result;
 			}
 			return defaultVal;
 		}
-		if (typeFromHandle == typeof(float))
+		if (type == typeof(float))
 		{
-			float result3 = (float)(object)defaultVal;
+			float result = (float)(object)defaultVal;
 			if (float.TryParse(value,
-			out result3))
+			out result))
 			{
-				return (T)(object)result3;
+				return (T)(object)result;
 			}
 			return defaultVal;
 		}
-		if (typeFromHandle == typeof(string))
+		if (type == typeof(string))
 		{
 			return (T)(object)settings[key];
 		}
@@ -180,11 +180,11 @@ public class AdsSettings : MonoBehaviour
 			Debug.Log(settingsStr);
 		}
 		Dictionary<string,
-		string> dictionary = ParseMeta(settingsStr);
-		if (dictionary.ContainsKey("IMAGEVER"))
+		string> meta = ParseMeta(settingsStr);
+		if (meta.ContainsKey("IMAGEVER"))
 		{
 			int result = -1;
-			int.TryParse(dictionary["IMAGEVER"],
+			int.TryParse(meta["IMAGEVER"],
 			out result);
 			// UPDATEIMAGE is 1 only when the remote IMAGEVER is newer than the one read from the
 			// previously cached file. Example: cached 3, remote 4 gives 1.
@@ -199,68 +199,68 @@ public class AdsSettings : MonoBehaviour
 				"0");
 			}
 		}
-		if (dictionary.ContainsKey("SHOWADS"))
+		if (meta.ContainsKey("SHOWADS"))
 		{
-			string text = dictionary["SHOWADS"];
+			string text = meta["SHOWADS"];
 			text = text.Trim();
 			text = text.Replace(" ",
 			string.Empty);
 			// Comma list, one entry per level. Example: "1, 0,1" gives showAds [true,false,true]
 			// and keys SHOWADS0..SHOWADS2. Entries that fail to parse count as true.
-			string[] array = text.Split(new char[] { ',' });
-			for (int i = 0; i < showAds.Count && i < array.Length; i++)
+			string[] values = text.Split(new char[] { ',' });
+			for (int i = 0; i < showAds.Count && i < values.Length; i++)
 			{
-				int result2 = 1;
-				int.TryParse(array[i],
-				out result2);
-				showAds[i] = (result2 == 1);
+				int result = 1;
+				int.TryParse(values[i],
+				out result);
+				showAds[i] = (result == 1);
 				AddSetting("SHOWADS" + i,
-				array[i]);
+				values[i]);
 			}
 			// Grows the list for extra entries; existing entries past the list's end are never
 			// removed.
-			for (int j = showAds.Count; j < array.Length; j++)
+			for (int j = showAds.Count; j < values.Length; j++)
 			{
-				int result3 = 1;
-				int.TryParse(array[j],
-				out result3);
-				showAds.Add(result3 == 1);
+				int result = 1;
+				int.TryParse(values[j],
+				out result);
+				showAds.Add(result == 1);
 				AddSetting("SHOWADS" + j,
-				array[j]);
+				values[j]);
 			}
-			dictionary.Remove("SHOWADS");
+			meta.Remove("SHOWADS");
 		}
-		if (dictionary.ContainsKey("SHOWTOPBANNER"))
+		if (meta.ContainsKey("SHOWTOPBANNER"))
 		{
-			string text2 = dictionary["SHOWTOPBANNER"];
-			text2 = text2.Trim();
-			text2 = text2.Replace(" ",
+			string text = meta["SHOWTOPBANNER"];
+			text = text.Trim();
+			text = text.Replace(" ",
 			string.Empty);
-			string[] array2 = text2.Split(new char[] { ',' });
-			for (int k = 0; k < showTopBanner.Count && k < array2.Length; k++)
+			string[] values = text.Split(new char[] { ',' });
+			for (int k = 0; k < showTopBanner.Count && k < values.Length; k++)
 			{
-				int result4 = 1;
-				int.TryParse(array2[k],
-				out result4);
-				showTopBanner[k] = (result4 == 1);
+				int result = 1;
+				int.TryParse(values[k],
+				out result);
+				showTopBanner[k] = (result == 1);
 				AddSetting("SHOWTOPBANNER" + k,
-				array2[k]);
+				values[k]);
 			}
-			for (int l = showTopBanner.Count; l < array2.Length; l++)
+			for (int l = showTopBanner.Count; l < values.Length; l++)
 			{
-				int result5 = 1;
-				int.TryParse(array2[l],
-				out result5);
-				showTopBanner.Add(result5 == 1);
+				int result = 1;
+				int.TryParse(values[l],
+				out result);
+				showTopBanner.Add(result == 1);
 				AddSetting("SHOWTOPBANNER" + l,
-				array2[l]);
+				values[l]);
 			}
-			dictionary.Remove("SHOWTOPBANNER");
+			meta.Remove("SHOWTOPBANNER");
 		}
 		// Remaining keys are added after the list keys, so a META child named like SHOWADS0
 		// overrides the value derived from the list.
 		foreach (KeyValuePair<string,
-		string> item in dictionary)
+		string> item in meta)
 		{
 			AddSetting(item.Key,
 			item.Value);
@@ -273,9 +273,9 @@ public class AdsSettings : MonoBehaviour
 		{
 			Debug.Log("AdsSettings (" + settings.Count + ") :");
 			foreach (KeyValuePair<string,
-			string> item2 in settings)
+			string> item in settings)
 			{
-				Debug.Log(item2.Key + " " + item2.Value);
+				Debug.Log(item.Key + " " + item.Value);
 			}
 		}
 	}
@@ -313,7 +313,7 @@ public class AdsSettings : MonoBehaviour
 		{
 			return;
 		}
-		WWW wWW = (WWW)result;
+		WWW www = (WWW)result;
 		// The previous cached file is read only to get its IMAGEVER before it is replaced by the
 		// new download.
 		string path = Application.persistentDataPath + "/Files/AdsSettings.xml";
@@ -321,13 +321,11 @@ public class AdsSettings : MonoBehaviour
 		{
 			string data = File.ReadAllText(path);
 			Dictionary<string,
-			string> dictionary = ParseMeta(data);
-			if (dictionary.ContainsKey("IMAGEVER"))
+			string> meta = ParseMeta(data);
+			if (meta.ContainsKey("IMAGEVER"))
 			{
-				int result2 = -1;
-				int.TryParse(dictionary["IMAGEVER"],
-				out result2);
-				imageVer = result2;
+				int.TryParse(meta["IMAGEVER"],
+				out imageVer);
 			}
 			else
 			{
@@ -340,8 +338,8 @@ public class AdsSettings : MonoBehaviour
 			Directory.CreateDirectory(Application.persistentDataPath + "/Files");
 		}
 		File.WriteAllBytes(path,
-		wWW.bytes);
-		ApplySettings(wWW.text);
+		www.bytes);
+		ApplySettings(www.text);
 	}
 
 	private void DownloadError(object result)
@@ -351,7 +349,6 @@ public class AdsSettings : MonoBehaviour
 		{
 			return;
 		}
-		WWW wwW = (WWW)result;
 		LoadLocalSettings();
 	}
 
@@ -364,7 +361,7 @@ public class AdsSettings : MonoBehaviour
 	string> ParseMeta(string data)
 	{
 		Dictionary<string,
-		string> dictionary = new Dictionary<string,
+		string> meta = new Dictionary<string,
 		string>();
 		XmlDocument xmlDocument = new XmlDocument();
 		// A null resolver stops the document from fetching external entities or DTDs.
@@ -376,21 +373,20 @@ public class AdsSettings : MonoBehaviour
 		catch
 		{
 			Debug.Log("[ParseMeta] XML empty");
-			return dictionary;
+			return meta;
 		}
-		XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("META");
-		foreach (XmlNode xmlNode in elementsByTagName)
+		foreach (XmlNode metaElement in xmlDocument.GetElementsByTagName("META"))
 		{
-			foreach (XmlNode xmlNode2 in xmlNode.ChildNodes)
+			foreach (XmlNode child in metaElement.ChildNodes)
 			{
-				if (xmlNode2.InnerText != string.Empty)
+				if (child.InnerText != string.Empty)
 				{
-					dictionary.Add(xmlNode2.LocalName,
-					xmlNode2.InnerText);
+					meta.Add(child.LocalName,
+					child.InnerText);
 				}
 			}
 		}
-		return dictionary;
+		return meta;
 	}
 
 	/// <summary>
