@@ -99,8 +99,7 @@ public class GMADownloader : MonoBehaviour
 		// Starts at most one queued download per frame.
 		if (downloadingQueue.Count > 0)
 		{
-			object obj = downloadingQueue.Dequeue();
-			DownloadParams downloadParams = (DownloadParams)obj;
+			DownloadParams downloadParams = (DownloadParams)downloadingQueue.Dequeue();
 			downloadingFiles.Add(downloadParams.url);
 			StartCoroutine(DownloadCoroutine(downloadParams));
 		}
