@@ -62,7 +62,7 @@ public class AdmobAdsProvider : AdsProvider
 			rewardedVideoId = adsSettings.GetValue("ADMOBREWARDEDVIDEOID", rewardedVideoId);
 			bannerAtTop = adsSettings.GetValue("BANNERATTOP", bannerAtTop);
 			smartBanner = adsSettings.GetValue("SMARTBANNER", smartBanner);
-			chance = adsSettings.GetValue(base.name + "CHANCE", chance);
+			chance = adsSettings.GetValue(name + "CHANCE", chance);
 		}
         if (useBanner)
         {
@@ -358,7 +358,7 @@ public class AdmobAdsProvider : AdsProvider
 	{
 	}
 
-	private void HandleNativeExpresseAdFailedToLoad(object sender,
+	private void HandleNativeExpressAdFailedToLoad(object sender,
 	AdFailedToLoadEventArgs args)
 	{
 	}
@@ -421,8 +421,6 @@ public class AdmobAdsProvider : AdsProvider
 	private void HandleRewardBasedVideoRewarded(object sender,
 	Reward args)
 	{
-		string type = args.Type;
-		double amount = args.Amount;
 		// Reports success only if the reward arrives before the close.
 		if (!waitingForAdEnd)
 		{

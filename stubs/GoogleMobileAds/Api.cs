@@ -43,9 +43,6 @@ namespace GoogleMobileAds.Api
 
 	public class Reward : EventArgs
 	{
-		public string Type { get; set; }
-
-		public double Amount { get; set; }
 	}
 
 	public class NativeExpressAdView
@@ -162,7 +159,7 @@ namespace GoogleMobileAds.Api
 			if (Open())
 			{
 				OnAdStarted?.Invoke(this, EventArgs.Empty);
-				OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+				OnAdRewarded?.Invoke(this, new Reward());
 				Close();
 			}
 		}
