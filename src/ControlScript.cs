@@ -25,18 +25,18 @@ public class ControlScript : MonoBehaviour
 		Debug.Log("Time scale " + Time.timeScale);
 		// Resets timeScale in case a previous scene left the game paused.
 		Time.timeScale = 1f;
-		List<string> list = new List<string>(Enum.GetNames(typeof(AdsProvider.AdType)));
-		adType.AddOptions(list);
+		List<string> adTypes = new List<string>(Enum.GetNames(typeof(AdsProvider.AdType)));
+		adType.AddOptions(adTypes);
 		providers = adsController.providers;
-		List<string> list2 = new List<string>();
+		List<string> providerNames = new List<string>();
 		for (int i = 0; i < providers.Count; i++)
 		{
-			list2.Add(providers[i].name);
+			providerNames.Add(providers[i].name);
 		}
 		// "All" is appended last, so its index equals providers.Count.
-		list2.Add("All");
-		adsProvider.AddOptions(list2);
-		adsProvider.value = list2.Count - 1;
+		providerNames.Add("All");
+		adsProvider.AddOptions(providerNames);
+		adsProvider.value = providerNames.Count - 1;
 		Check();
 	}
 
